@@ -1,7 +1,4 @@
 using System;
-using Commons.Math;
-using Commons.Time;
-using Commons.Tween;
 using Rotorz.Tile;
 using UnityEngine;
 

@@ -2,17 +2,9 @@ using UnityEngine;
 
 // Главный класс описывающий поведение и действие человека, осознание мира.
 // Тут мозгодля солдата, набор реакций на события
-[SerializeInEditor("Behaviour")]
-[RequireComponent(typeof(HumanAnimationController))]
-public class HumanBehaviour : CharacterBehaviour {
+public partial class HumanBehaviour : CharacterBehaviour {
     // Предыдущая цель опасности - используется чтобы солдат не реагировал на одно и то же
     // источник опасности несколько раз
-    private Transform previousDanger;
-
-    [SerializeInEditor]
-    public float AlertRelayRadius;
-
-    public DamageType DamageType { get; set; }
 	
     // Вызывается когда солдат видит объект опасности
     public override void OnDanger(GameObject dangerGo) {

@@ -1,31 +1,7 @@
 using UnityEngine;
 
-[RequireComponent(typeof(HumanAnimationController))]
-[SerializeInEditor(nameof(Behaviour), true)]
-public class HumanBehaviour : CharacterBehaviour
+public partial class HumanBehaviour : CharacterBehaviour
 {
-    [SerializeInEditor()]
-    public HumanAttitude Attitude;
-    
-    [SerializeInEditor()]
-    [SerializeField] private bool cornered = false;
-
-    public Patroller Patroller { get => GetEntityBehaviour<Patroller>(); }
-    public AlertReporter AlertReporter { get => GetEntityBehaviour<AlertReporter>(); }
-
-    public Timer FleeChangeDirection;
-    public Timer AlertedTimer;
-    public Timer IgnoreHumanAlertTimer;
-    public Timer FleeingTimer;
-
-    [SerializeInEditor()]
-    public bool FleeBeforeZombieExplode = false;
-
-    private bool fleeingExplosion = false;
-
-    [SerializeInEditor()]
-    public float AlertRelayRadius;
-
     /// <summary>
     /// Screamed state ignores Flee entirely; frozen or airborne characters also keep their current
     /// state and movement.

@@ -1,0 +1,4 @@
+public class EndGameCondition : ComponentSingleton<EndGameCondition>
+{
+    public KillHumanCondition KillHumanCondition { get; } = new KillHumanCondition();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FallDamage : MonoBehaviour
+{
+    public float MaxFallHeight = 6;
+    public float DeathVelocityThreshold = 12;
+}

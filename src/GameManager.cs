@@ -1,0 +1,6 @@
+using Rotorz.Tile;
+
+public class GameManager : ComponentSingleton<GameManager>
+{
+    public TileSystem GameplayTiles;
+}

@@ -1,0 +1,5 @@
+public interface IResetComponent<T>
+{
+    void Save(T component);
+    void Reset(T component);
+}

@@ -1,0 +1,4 @@
+public class LevelSettings : ComponentSingleton<LevelSettings>
+{
+    public bool AllowRiseFromTheDead;
+}

@@ -1,0 +1,4 @@
+public class RunnerMutation : CharacterMutation
+{
+    public RunnerMutation() => EffectType = MutationType.Run;
+}

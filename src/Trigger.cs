@@ -1,0 +1,35 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>A zone of the character (vision, danger, alert) or a box that its owner strikes with.</summary>
+[RequireComponent(typeof(BoxCollider2D))]
+public class Trigger : MonoBehaviour
+{
+    public void SetActive(bool active) => gameObject.SetActive(active);
+
+    /// <summary>Hits once what lies in the box: characters take the owner's damage, destructible tiles are erased.</summary>
+    public void StartManualTrigger()
+    {
+        var box = GetComponent<BoxCollider2D>();
+        Vector3 center = transform.position + (Vector3)box.offset, half = (Vector3)box.size * 0.5f;
+        var owner = GetComponentInParentOf<Attacker>(transform);
+        foreach (var character in FindObjectsOfType<Character>())
+        {
+            var position = character.transform.position;
+            if (character.GetComponent<Attacker>() != owner && Math.Abs(position.x - center.x) <= half.x && Math.Abs(position.y - center.y) <= half.y)
+                owner.ApplyDamage(character.transform, owner.Damage, 0);
+        }
+        var tiles = GameManager.Instance.GameplayTiles;
+        var min = tiles.ClosestTileIndexFromWorld(center - half);
+        var max = tiles.ClosestTileIndexFromWorld(center + half);
+        for (int row = min.row; row <= max.row; row++)
+            for (int column = min.column; column <= max.column; column++)
+            {
+                var index = new Rotorz.Tile.TileIndex(row, column);
+                if (tiles.GetTileOrNull(index)?.GetUserFlag(Tile.UserFlag.Destructible) == true) tiles.EraseTile(index);
+            }
+    }
+
+    private static T GetComponentInParentOf<T>(Transform t) => t == null ? default : t.GetComponent<T>() ?? GetComponentInParentOf<T>(t.parent);
+}

@@ -1,0 +1,4 @@
+public class ZombieAnimationController : CharacterAnimationController
+{
+    public void ResetStepping() => Play("Idle");
+}
