@@ -24,11 +24,13 @@ public class Attacker : MonoBehaviour
 
     private void Update()
     {
-        // A target that is gone or out of aim range is lost.
-        if (Target != null && (!Target.gameObject.activeInHierarchy || Distance(Target) > AimRange))
+        // A target that is gone or out of aim range is lost; aiming without a target tells the behaviour.
+        if (Target != null && (!Target.gameObject.activeInHierarchy || Distance(Target) > AimRange)) Target = null;
+        if ((State == AttackerState.StartAiming || State == AttackerState.Aiming) && Target == null)
         {
-            RemoveTarget();
+            Targeting = false;
             Behaviour.OnTargetLost();
+            if (Target == null) State = AttackerState.None;
             return;
         }
         if (State == AttackerState.StartAiming) State = AttackerState.Aiming;
@@ -67,7 +69,7 @@ public class Attacker : MonoBehaviour
         if (State == AttackerState.StartAiming || State == AttackerState.Aiming) State = AttackerState.None;
     }
 
-    public void Aim() => State = HasTarget() ? AttackerState.Aiming : AttackerState.None;
+    public void Aim() => State = AttackerState.Aiming;
 
     public void StartAttack()
     {

@@ -62,6 +62,7 @@ public class TankBehaviour : ZombieBehaviour {
 	public override void OnMutationStart (CharacterMutation mutation, bool playAnimation) {
 		base.OnMutationStart (mutation, playAnimation);
 		TankMutation = Mutation.Transformation as TankMutation;
+		AttackTrigger ??= GamePoolManager.Instance.Spawn(TankMutation.AttackTrigger, transform).GetComponent<Trigger>();
 
 		DefaultAttackRange = Attacker.AttackRange;
 	}

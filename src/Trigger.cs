@@ -12,7 +12,7 @@ public class Trigger : MonoBehaviour
     public void StartManualTrigger()
     {
         var box = GetComponent<BoxCollider2D>();
-        Vector3 center = transform.position + (Vector3)box.offset, half = (Vector3)box.size * 0.5f;
+        Vector3 center = transform.position + transform.TransformDirection(box.offset), half = (Vector3)box.size * 0.5f;
         var owner = GetComponentInParentOf<Attacker>(transform);
         foreach (var character in FindObjectsOfType<Character>())
         {

@@ -143,7 +143,9 @@ namespace UnityEngine
         public Transform parent { get; private set; }
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; }
-        public Quaternion rotation { get => localRotation; set => localRotation = value; }
+        /// <summary>Turns add up down the tree; positions are not turned with their parent.</summary>
+        public Quaternion rotation => parent == null ? localRotation
+            : Quaternion.Euler(parent.rotation.x + localRotation.x, parent.rotation.y + localRotation.y, parent.rotation.z + localRotation.z);
         public Vector3 right => TransformDirection(Vector3.right);
         public int childCount => children.Count;
 

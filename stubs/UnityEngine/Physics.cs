@@ -49,7 +49,7 @@ namespace UnityEngine
         /// <summary>Distance along the ray at which it enters the box (0 from inside), or -1.</summary>
         static float Enter(Vector3 start, Vector3 dir, BoxCollider2D box)
         {
-            Vector3 center = box.transform.position + (Vector3)box.offset;
+            Vector3 center = box.transform.position + box.transform.TransformDirection(box.offset);
             float near = 0, far = float.MaxValue;
             foreach (var (s, d, c, half) in new[] { (start.x, dir.x, center.x, box.size.x / 2), (start.y, dir.y, center.y, box.size.y / 2) })
             {

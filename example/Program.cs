@@ -1,0 +1,111 @@
+// The host's part: builds the prefabs and the level as Unity would load them, ticks frames and
+// delivers what engine physics would. All behaviour lives in src/.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Rotorz.Tile;
+using UnityEngine;
+
+Host.BuildLevel();
+for (int row = 0; row < 4; row++) Host.Tiles.PaintTile(new TileIndex(row, 9), true, Tile.UserFlag.Destructible);
+var soldier = Host.SpawnHuman(14, new Dictionary<string, object> { ["Attitude"] = "Combative", ["Attack Range"] = 6f, ["Aim Range"] = 10f, ["Damage"] = 25f });
+var civilian = Host.SpawnHuman(16, new Dictionary<string, object> { ["Attitude"] = "Fearfull" });
+var tank = Host.SpawnTank(7);
+soldier.Mover.LookToward(tank.transform.position);
+civilian.Mover.LookToward(tank.transform.position);
+tank.Mover.Move(MoveSpeed.Walk);
+
+string last = null;
+for (int frame = 0; frame < 600 && !tank.Health.IsDead; frame++)
+{
+    Host.DeliverVision(soldier, tank);
+    if (tank.Mover.State == MoveableState.Moving && Physics2D.RaycastNonAlloc(tank.transform.position + Vector3.up * 0.5f, tank.transform.right, DetectionHelper.CastCheck, 0.6f, 1 << 15) > 0)
+        tank.OnStuck();
+    Engine.Tick(0.05f);
+    var now = $"soldier {soldier.State} x={soldier.transform.position.x:0} ammo={soldier.Weapon.Ammo} | civilian {civilian.State} x={civilian.transform.position.x:0}"
+        + $" | tank {tank.Mover.State} x={tank.transform.position.x:0} hp={tank.Health.Hp} | wall tiles {Enumerable.Range(0, 4).Count(r => Host.Tiles.GetTileOrNull(new TileIndex(r, 9)) != null)}";
+    if (now != last) Console.WriteLine($"t={Time.time:0.00}s {now}");
+    last = now;
+}
+Console.WriteLine($"DNA {MutationSelector.Instance.Dna}, tank dead: {tank.Health.IsDead}");
+
+/// <summary>The engine's side of the level: prefabs, spawning and the physics events the game reacts to.</summary>
+public static class Host
+{
+    public static TileSystem Tiles;
+    public static HumanAsset HumanAsset;
+    public static PrefabAsset TankAsset;
+    public static TankMutation TankMutation;
+
+    public static void BuildLevel()
+    {
+        Engine.Reset();
+        Tiles = new GameObject("Tiles").AddComponent<TileSystem>();
+        GameManager.Instance.GameplayTiles = Tiles;
+        var human = Prefab<HumanBehaviour>("Human");
+        Serialize(human, "oneshotAlerter", Prefab<AlertEffect>("OneShotAlert").transform);
+        var continuous = Prefab<AlertEffect>("ContinuousAlert");
+        continuous.Continuous = true;
+        Serialize(human, "continuousAlerter", continuous.transform);
+        human.AlertedTimer.Duration = 3;
+        human.FleeingTimer.Duration = 2;
+        human.ScaredTimer.Duration = 2;
+        human.ScreamedTimer.Duration = 2;
+        human.TargetLostTimer.Duration = 1;
+        human.FlipTimeRange = new Range { MinValue = 2, MaxValue = 4 };
+        HumanAsset = new HumanAsset { name = "Soldier", Prefab = human.gameObject, ExplosionAssets = new[] { Effect<Transform>("Explosion") } };
+        HumanAsset.Attachments["moving_attack"] = Prefab<Transform>("MovingAttack").gameObject;
+        var attack = Prefab<Trigger>("TankAttack").GetComponent<BoxCollider2D>();
+        attack.size = new Vector2(2, 3);
+        attack.offset = new Vector2(1.2f, 1.5f);
+        TankMutation = new TankMutation
+        {
+            AttackTrigger = attack.transform, Explosion = Effect<Transform>("TankExplosion"), TankJumpExplosion = Effect<Transform>("JumpExplosion"),
+            TankScream = Effect<BoxDetection>("TankScream"), DashBreaker = Effect<BoxCollider2D>("DashBreaker"),
+        };
+        TankAsset = new PrefabAsset { name = "Tank", Prefab = Prefab<TankBehaviour>("Tank").gameObject };
+    }
+
+    public static HumanBehaviour SpawnHuman(float x, IDictionary<string, object> levelData)
+    {
+        var human = HumanAsset.CreateGameObject(null, new Vector3(x, 0), true);
+        SerializeInEditorAttribute.Deserialize(human, levelData);
+        return human.GetComponent<HumanBehaviour>();
+    }
+
+    public static TankBehaviour SpawnTank(float x)
+    {
+        var tank = TankAsset.CreateGameObject(null, new Vector3(x, 0), true).GetComponent<TankBehaviour>();
+        tank.Mutate(TankMutation);
+        return tank;
+    }
+
+    /// <summary>What the vision trigger would report: the target in front and within sight, or its loss.</summary>
+    public static void DeliverVision(HumanBehaviour human, CharacterBehaviour target)
+    {
+        bool sees = human.Vision.gameObject.activeInHierarchy && target.gameObject.activeInHierarchy
+            && human.Attacker.IsInFront(target.transform) && Vector3.Distance(human.transform.position, target.transform.position) <= human.VisionCone.Distance;
+        if (sees) human.OnVision(target.gameObject);
+        else if (human.Attacker.Target == target.transform) human.OnVisionLost(target.gameObject);
+    }
+
+    /// <summary>A landing: the body is grounded again, then the behaviour hears of it.</summary>
+    public static void Land(CharacterBehaviour character, float velocity)
+    {
+        character.Mover.IsGrounded = true;
+        character.OnHitGround(velocity);
+    }
+
+    public static void Serialize(Component component, string field, object value) =>
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+
+    static T Prefab<T>(string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static PrefabAsset Effect<T>(string name) where T : Component => new PrefabAsset { name = name, Prefab = Prefab<T>(name).gameObject };
+}
