@@ -117,7 +117,7 @@ public abstract class CharacterBehaviour : BaseBehaviour
     public virtual void OnHitGround(float velocity) { }
     public virtual void OnHitWall(Vector2 normal) { }
     public virtual void WillExplodeNearby(Vector3 position, float radius) { }
-    public virtual void CanStepOverWall() { }
+    public virtual void CanStepOverWall() => Mover.CanStepOver();
     public virtual void OnInteractNearby(GameObject interact) { }
     public virtual void OnVision(GameObject target) { }
     public virtual void OnVisionLost(GameObject target) { }
