@@ -12,7 +12,7 @@ public class Mover : MonoBehaviour
     public bool MoveOnStart;
     public LayerMask GroundLayers = 1 << 8;
     public MoveSpeed CurrentSpeed { get; private set; }
-    public float Velocity { get; private set; }
+    private float velocity;
 
     public MoveableState State =>
         Stepping ? MoveableState.Stepping
@@ -26,7 +26,7 @@ public class Mover : MonoBehaviour
     private void Update()
     {
         if (Stepping && StepTimer.IsComplete()) GetComponent<Character>().AfterStepping(true);
-        else if (State == MoveableState.Moving) transform.position += Orientation * (Velocity * Time.deltaTime);
+        else if (State == MoveableState.Moving) transform.position += Orientation * (velocity * Time.deltaTime);
     }
 
     /// <summary>Returns the speed it had; the flag says whether the behaviour hears of the change.</summary>
@@ -52,7 +52,7 @@ public class Mover : MonoBehaviour
 
     public void SetSpeed(MoveSpeed speed, bool notify)
     {
-        Velocity = SpeedOf(speed);
+        velocity = SpeedOf(speed);
         if (speed == CurrentSpeed) return;
         CurrentSpeed = speed;
         if (notify) Behaviour.OnSpeedChange();
@@ -61,8 +61,8 @@ public class Mover : MonoBehaviour
     /// <summary>Slows down at the rate given, in units a second each second, until the speed is reached.</summary>
     public void DecelerateTo(MoveSpeed speed, float rate)
     {
-        Velocity = Math.Max(SpeedOf(speed), Velocity - rate * Time.fixedDeltaTime);
-        if (Velocity <= SpeedOf(speed)) CurrentSpeed = speed;
+        velocity = Math.Max(SpeedOf(speed), velocity - rate * Time.fixedDeltaTime);
+        if (velocity <= SpeedOf(speed)) CurrentSpeed = speed;
     }
 
     public void Fall() => IsGrounded = false;

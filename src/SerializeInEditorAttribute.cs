@@ -7,16 +7,10 @@ using UnityEngine;
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Field | AttributeTargets.Property)]
 public class SerializeInEditorAttribute : Attribute
 {
+    /// <summary>The member's name in the level editor.</summary>
     public string Name { get; }
-    public bool IsAsset { get; }
-    public bool IsPrefabMember { get; }
 
-    public SerializeInEditorAttribute(string name = null, bool isAsset = false, bool isPrefabMember = true)
-    {
-        Name = name;
-        IsAsset = isAsset;
-        IsPrefabMember = isPrefabMember;
-    }
+    public SerializeInEditorAttribute(string name = null, bool isAsset = false, bool isPrefabMember = true) => Name = name;
 
     /// <summary>
     /// The level loader: sets the [SerializeInEditor] members of the object's behaviours from level data by

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
@@ -35,16 +34,13 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     /// <summary>Rotation kept as Euler angles in degrees; enough for turning round (y) and tilting (z) in 2D.</summary>
     public struct Quaternion
     {
         public float x, y, z;
-        public static Quaternion identity => default;
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { x = x, y = y, z = z };
-        public Vector3 eulerAngles => new Vector3(x, y, z);
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
             double rz = q.z * Math.PI / 180, ry = q.y * Math.PI / 180;

@@ -147,7 +147,6 @@ namespace UnityEngine
         public Quaternion rotation => parent == null ? localRotation
             : Quaternion.Euler(parent.rotation.x + localRotation.x, parent.rotation.y + localRotation.y, parent.rotation.z + localRotation.z);
         public Vector3 right => TransformDirection(Vector3.right);
-        public int childCount => children.Count;
 
         public Vector3 position
         {
@@ -155,7 +154,6 @@ namespace UnityEngine
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
-        public Transform GetChild(int index) => children[index];
         public Transform Find(string name) => children.FirstOrDefault(c => c.gameObject.name == name);
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 

@@ -10,10 +10,9 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
-            velocity = velocity + force * ((mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime) / mass);
+            velocity = velocity + force * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
     }
 
     public class Collider2D : Behaviour { }
@@ -28,7 +27,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics2D
@@ -42,7 +40,7 @@ namespace UnityEngine
                 .Where(hit => hit.at >= 0 && hit.at <= distance)
                 .OrderBy(hit => hit.at).Take(results.Length).ToArray();
             for (int i = 0; i < hits.Length; i++)
-                results[i] = new RaycastHit2D { collider = hits[i].box, point = start + dir * hits[i].at, distance = hits[i].at };
+                results[i] = new RaycastHit2D { collider = hits[i].box, point = start + dir * hits[i].at };
             return hits.Length;
         }
 
