@@ -13,7 +13,7 @@ public class Trigger : MonoBehaviour
     {
         var box = GetComponent<BoxCollider2D>();
         Vector3 center = transform.position + transform.TransformDirection(box.offset), half = (Vector3)box.size * 0.5f;
-        var owner = GetComponentInParentOf<Attacker>(transform);
+        var owner = transform.parent.GetComponent<Attacker>();
         foreach (var character in FindObjectsOfType<Character>())
         {
             var position = character.transform.position;
@@ -30,6 +30,4 @@ public class Trigger : MonoBehaviour
                 if (tiles.GetTileOrNull(index)?.GetUserFlag(Tile.UserFlag.Destructible) == true) tiles.EraseTile(index);
             }
     }
-
-    private static T GetComponentInParentOf<T>(Transform t) => t == null ? default : t.GetComponent<T>() ?? GetComponentInParentOf<T>(t.parent);
 }
