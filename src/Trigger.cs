@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>A zone of the character (vision, danger, alert) or a box that its owner strikes with.</summary>
