@@ -5,14 +5,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Impulse }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
-            velocity = velocity + force * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
+        /// <summary>Only impulses are called for: they change the velocity at once.</summary>
+        public void AddForce(Vector2 force, ForceMode2D mode) => velocity = velocity + force;
     }
 
     public class Collider2D : Behaviour { }
