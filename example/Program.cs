@@ -9,7 +9,7 @@ using UnityEngine;
 
 Host.BuildLevel();
 for (int row = 0; row < 4; row++) Host.Tiles.PaintTile(new TileIndex(row, 9), true, Tile.UserFlag.Destructible);
-var soldier = Host.SpawnHuman(14, new Dictionary<string, object> { ["Attitude"] = "Combative", ["Attack Range"] = 6f, ["Aim Range"] = 10f, ["Damage"] = 25f });
+var soldier = Host.SpawnHuman(13, new Dictionary<string, object> { ["Attitude"] = "Combative", ["Attack Range"] = 6f, ["Aim Range"] = 10f, ["Damage"] = 25f });
 var civilian = Host.SpawnHuman(16, new Dictionary<string, object> { ["Attitude"] = "Fearfull" });
 var tank = Host.SpawnTank(7);
 soldier.Mover.LookToward(tank.transform.position);
@@ -20,10 +20,12 @@ string last = null;
 for (int frame = 0; frame < 600 && !tank.Health.IsDead; frame++)
 {
     Host.DeliverVision(soldier, tank);
+    Host.DeliverVision(tank, soldier);
+    Host.DeliverVision(tank, civilian);
     if (tank.Mover.State == MoveableState.Moving && Physics2D.RaycastNonAlloc(tank.transform.position + Vector3.up * 0.5f, tank.transform.right, DetectionHelper.CastCheck, 0.6f, 1 << 15) > 0)
         tank.OnStuck();
     Engine.Tick(0.05f);
-    var now = $"soldier {soldier.State} x={soldier.transform.position.x:0} ammo={soldier.Weapon.Ammo} | civilian {civilian.State} x={civilian.transform.position.x:0}"
+    var now = $"soldier {soldier.State} x={soldier.transform.position.x:0} ammo={soldier.Weapon.Ammo} hp={soldier.Health.Hp} | civilian {civilian.State} x={civilian.transform.position.x:0} hp={civilian.Health.Hp}"
         + $" | tank {tank.Mover.State} x={tank.transform.position.x:0} hp={tank.Health.Hp} | wall tiles {Enumerable.Range(0, 4).Count(r => Host.Tiles.GetTileOrNull(new TileIndex(r, 9)) != null)}";
     if (now != last) Console.WriteLine($"t={Time.time:0.00}s {now}");
     last = now;
@@ -59,12 +61,17 @@ public static class Host
         var attack = Prefab<Trigger>("TankAttack").GetComponent<BoxCollider2D>();
         attack.size = new Vector2(2, 3);
         attack.offset = new Vector2(1.2f, 1.5f);
+        var breaker = Prefab<Trigger>("DashBreaker");
+        breaker.Breaker = true;
         TankMutation = new TankMutation
         {
             AttackTrigger = attack.transform, Explosion = Effect<Transform>("TankExplosion"), TankJumpExplosion = Effect<Transform>("JumpExplosion"),
-            TankScream = Effect<BoxDetection>("TankScream"), DashBreaker = Effect<BoxCollider2D>("DashBreaker"),
+            TankScream = Effect<BoxDetection>("TankScream"), DashBreaker = new PrefabAsset { name = "DashBreaker", Prefab = breaker.gameObject },
         };
-        TankAsset = new PrefabAsset { name = "Tank", Prefab = Prefab<TankBehaviour>("Tank").gameObject };
+        var tank = Prefab<TankBehaviour>("Tank");
+        tank.SpitMutation = new SpitMutation();
+        tank.SpitMutation.Tank.Projectile = Effect<Transform>("Spit");
+        TankAsset = new PrefabAsset { name = "Tank", Prefab = tank.gameObject };
     }
 
     public static HumanBehaviour SpawnHuman(float x, IDictionary<string, object> levelData)
@@ -82,12 +89,12 @@ public static class Host
     }
 
     /// <summary>What the vision trigger would report: the target in front and within sight, or its loss.</summary>
-    public static void DeliverVision(HumanBehaviour human, CharacterBehaviour target)
+    public static void DeliverVision(CharacterBehaviour viewer, CharacterBehaviour target)
     {
-        bool sees = human.Vision.gameObject.activeInHierarchy && target.gameObject.activeInHierarchy
-            && human.Attacker.IsInFront(target.transform) && Vector3.Distance(human.transform.position, target.transform.position) <= human.VisionCone.Distance;
-        if (sees) human.OnVision(target.gameObject);
-        else if (human.Attacker.Target == target.transform) human.OnVisionLost(target.gameObject);
+        bool sees = viewer.Vision.gameObject.activeInHierarchy && target.gameObject.activeInHierarchy
+            && viewer.Attacker.IsInFront(target.transform) && Vector3.Distance(viewer.transform.position, target.transform.position) <= viewer.VisionCone.Distance;
+        if (sees) viewer.OnVision(target.gameObject);
+        else if (viewer.Attacker.Target == target.transform) viewer.OnVisionLost(target.gameObject);
     }
 
     /// <summary>A landing: the body is grounded again, then the behaviour hears of it.</summary>

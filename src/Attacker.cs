@@ -23,8 +23,8 @@ public class Attacker : MonoBehaviour
 
     private void Update()
     {
-        // A target that is gone or out of aim range is lost; aiming without a target tells the behaviour.
-        if (Target != null && (!Target.gameObject.activeInHierarchy || Distance(Target) > AimRange)) Target = null;
+        // A target that is gone, dead or out of aim range is lost, and a dead attacker holds none; aiming without a target tells the behaviour.
+        if (Target != null && (!Target.gameObject.activeInHierarchy || IsDead(Target) || IsDead(transform) || Distance(Target) > AimRange)) Target = null;
         if ((State == AttackerState.StartAiming || State == AttackerState.Aiming) && Target == null)
         {
             Targeting = false;
@@ -54,7 +54,7 @@ public class Attacker : MonoBehaviour
 
     public void SetTarget(Transform target)
     {
-        if (target.GetComponent<CharacterBehaviour>()?.IsIgnoredByAttacker == true) return;
+        if (target.GetComponent<CharacterBehaviour>()?.IsIgnoredByAttacker == true || IsDead(target)) return;
         Target = target;
         Targeting = true;
         State = AttackerState.StartAiming;
@@ -89,6 +89,8 @@ public class Attacker : MonoBehaviour
     }
 
     public void ApplyDamage(Transform target, float damage, int hit) => target.GetComponent<Health>()?.TakeDamage(damage, transform, DamageType);
+
+    private static bool IsDead(Transform target) => target.GetComponent<Health>()?.IsDead == true;
 
     private float Distance(Transform target) => Vector3.Distance(target.position, transform.position);
 }

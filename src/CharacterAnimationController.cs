@@ -19,6 +19,8 @@ public class CharacterAnimationController : MonoBehaviour
         clipEnd = onEnd == null ? null : Timer.DelayedCall(ClipLength, onEnd);
     }
 
+    private void OnDespawned() => TweenExtensions.Kill(clipEnd);
+
     public virtual void OnStateChanged(BehaviourState state) => Play(state.ToString());
 
     public void SetActive(bool active) => Animator.enabled = active;

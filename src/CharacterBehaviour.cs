@@ -183,6 +183,9 @@ public abstract class CharacterBehaviour : BaseBehaviour
             character.Assailant = null;
             character.Attacker.RemoveTarget();
             character.Mover.Stop(false);
+            character.Weapon.Ammo = character.Weapon.MagazineSize;
+            character.Weapon.Idle(false);
+            character.Mutation.CancelEffect();
         }
     }
 }

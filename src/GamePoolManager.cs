@@ -21,14 +21,18 @@ public class GamePoolManager : ComponentSingleton<GamePoolManager>
         }
         instance.SetParent(parent);
         instance.localPosition = Vector3.zero;
+        instance.localRotation = prefab.localRotation;
         instance.gameObject.SetActive(true);
         instance.gameObject.BroadcastMessage("OnSpawned");
         return instance;
     }
 
+    /// <summary>What was spawned under the instance goes back to the pool first.</summary>
     public void Despawn(Transform instance)
     {
         if (despawned.Contains(instance)) return;
+        foreach (var child in instance.gameObject.GetComponentsInChildren<Transform>())
+            if (child != instance && prefabOf.ContainsKey(child)) Despawn(child);
         instance.gameObject.BroadcastMessage("OnDespawned");
         instance.gameObject.SetActive(false);
         instance.SetParent(null);

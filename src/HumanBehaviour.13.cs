@@ -346,7 +346,7 @@ public class TankBehaviour : ZombieBehaviour {
 			}
 			// The timer is not stopped while stepping, so this check repeats every physics step
 			// until stepping ends.
-			if (dashTimer.IsComplete() && Mover.State != MoveableState.Stepping) {
+			if (Mover.State != MoveableState.Stepping && dashTimer.IsComplete()) {
 				dashTimer.Stop();
 				// On the ground the dash ends through the stop animation. In the air it ends at
 				// once.

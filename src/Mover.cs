@@ -14,10 +14,11 @@ public class Mover : MonoBehaviour
     public MoveSpeed CurrentSpeed { get; private set; }
     private float velocity;
 
+    /// <summary>A frozen character (dead, static) stands, whatever its speed.</summary>
     public MoveableState State =>
         Stepping ? MoveableState.Stepping
         : !IsGrounded ? MoveableState.Falling
-        : CurrentSpeed == MoveSpeed.None ? MoveableState.Stand : MoveableState.Moving;
+        : CurrentSpeed == MoveSpeed.None || Behaviour.Frozen ? MoveableState.Stand : MoveableState.Moving;
 
     public Vector3 Orientation => transform.right;
 
@@ -39,10 +40,11 @@ public class Mover : MonoBehaviour
 
     public void Move(MoveSpeed speed, bool notify = true) => SetSpeed(speed, notify);
 
+    /// <summary>The speed is set before the turn, so what the turn causes (a cornered stop) stands.</summary>
     public void Move(Vector3 orientation, MoveSpeed speed, bool notify)
     {
-        Face(orientation);
         SetSpeed(speed, notify);
+        Face(orientation);
     }
 
     public void MoveToward(Vector3 position, MoveSpeed speed) => Move(position - transform.position, speed, true);

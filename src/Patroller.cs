@@ -9,6 +9,14 @@ public class Patroller : MonoBehaviour
 
     private CharacterBehaviour Behaviour => GetComponent<CharacterBehaviour>();
 
+    /// <summary>The level starts the patrol: the behaviour hears of it, and the character walks at its default speed.</summary>
+    public void StartPatrol(bool ignoreSenses)
+    {
+        State = PatrolState.Acting;
+        Behaviour.OnStartPatroll(ignoreSenses);
+        Behaviour.Mover.Move(Behaviour.DefaultSpeed);
+    }
+
     public void Interrupt()
     {
         if (State != PatrolState.None) State = PatrolState.Interrupted;

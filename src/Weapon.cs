@@ -49,10 +49,11 @@ public class Weapon : MonoBehaviour
     public void RemoveTarget() => Attack.RemoveTarget();
     public bool CloserThanCurrentTarget(Transform target, bool inAimRange) => Attack.IsCloserThanCurrentTarget(target) && (!inAimRange || IsInAimRange(target));
 
+    /// <summary>Aims only at a target the Attacker takes (a dead one it refuses).</summary>
     public void SetTarget(Transform target)
     {
-        StartAiming();
         Attack.SetTarget(target);
+        if (IsTarget(target)) StartAiming();
     }
 
     /// <summary>Aims again after an attack or a reload; with nothing to aim at the weapon goes idle.</summary>

@@ -21,6 +21,25 @@ public abstract class ZombieBehaviour : CharacterBehaviour
 
     protected virtual void OnAwake() => Tags.AddTags(Tag.Zombie);
 
+    /// <summary>A target in attack range is stopped for, attacked and grabbed.</summary>
+    private void Update()
+    {
+        var target = Attacker.Target;
+        if (target == null || Attacker.IsSelfAttack() || Attacker.State != AttackerState.Aiming || !CanAttack()
+            || Vector3.Distance(target.position, transform.position) > Attacker.AttackRange) return;
+        Mover.Stop(false);
+        Attacker.StartAttack();
+        target.GetComponent<CharacterBehaviour>().OnGrabbed(transform);
+    }
+
+    /// <summary>A zombie takes the closest human it sees as its target, but not in the middle of an attack.</summary>
+    public override void OnVision(GameObject target)
+    {
+        if (target.GetComponent<HumanBehaviour>() != null && Attacker.IsCloserThanCurrentTarget(target.transform)
+            && Attacker.State != AttackerState.Attacking && Attacker.State != AttackerState.FinishAttack)
+            Attacker.SetTarget(target.transform);
+    }
+
     public void Unfreeze() => Freeze(false);
 
     /// <summary>The zombie gives its DNA and dies.</summary>
@@ -94,7 +113,7 @@ public abstract class ZombieBehaviour : CharacterBehaviour
             TweenExtensions.Kill(zombie.explosion);
             zombie.Exploding = false;
             zombie.IsStatic = false;
-            zombie.Mutation.CancelEffect();
+            zombie.EnableSenses(true);
         }
     }
 }

@@ -94,10 +94,10 @@ public class HumanRules : World
         Assert.Equal(BehaviourState.Alerted, soldier.State);
 
         var turning = Human(20, ("Attitude", "Fearfull"));
-        turning.Flee(danger);
-        turning.Mover.InvertOrientation();
-        turning.Mover.InvertOrientation();
+        turning.Flee(new Vector3(23, 0));
+        turning.Flee(new Vector3(17, 0));
         Assert.Equal(BehaviourState.Scared, turning.State);
+        Assert.Equal(MoveSpeed.None, turning.Mover.CurrentSpeed);
 
         var idle = Human(30);
         idle.OnStuck();

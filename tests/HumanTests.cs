@@ -11,8 +11,10 @@ public class HumanJobs : World
         Assert.True(FacesLeft(human));
         Assert.Equal(9, human.RandomFlipSeed);
 
-        human.Patroller.State = Patroller.PatrolState.Acting;
+        human.Patroller.StartPatrol(true);
+        Assert.True(human.SensesIgnored);
         human.Patroller.Interrupt();
+        human.Mover.Stop();
         Run(0.05f);
         Assert.Equal(Patroller.PatrolState.Acting, human.Patroller.State);
         Assert.Equal(MoveSpeed.Walk, human.Mover.CurrentSpeed);
@@ -102,6 +104,18 @@ public class HumanJobs : World
         Run(2.2f);
         Assert.Equal(80, tank.Health.Hp);
         Assert.Equal(5, human.Weapon.Ammo);
+    }
+
+    [Fact]
+    public void SoldierTurnsFromAKilledZombieToTheNextOne()
+    {
+        var near = Tank(-3);
+        var far = Tank(-5.5f);
+        var soldier = Human(0, ("Attack Range", 6f), ("Damage", 25f));
+        soldier.Mover.LookToward(near.transform.position);
+        Run(10, (soldier, near), (soldier, far));
+        Assert.True(near.Health.IsDead);
+        Assert.True(far.Health.IsDead);
     }
 
     [Fact]
@@ -239,8 +253,7 @@ public class HumanJobs : World
     {
         var tank = Tank(-1);
         var human = Human(0);
-        tank.Attacker.SetTarget(human.transform);
-        human.OnGrabbed(tank.transform);
+        tank.OnVision(human.gameObject);
         Run(0.1f);
         Assert.True(human.IsGrabbed);
         Assert.Equal(BehaviourState.Attacked, human.State);
@@ -248,7 +261,7 @@ public class HumanJobs : World
         Assert.True(human.IsIgnoredByAttacker);
         Assert.True(FacesLeft(human));
 
-        tank.Attacker.RemoveTarget();
+        tank.Health.Kill(null, DamageType.Fire);
         Run(0.05f);
         Assert.False(human.IsGrabbed);
         Assert.Null(human.Assailant);
@@ -348,7 +361,7 @@ public class HumanJobs : World
     [Fact]
     public void LevelDataIsAppliedToTheSpawnedHuman()
     {
-        var human = Human(0, ("Is Vip", true), ("Health", 40f), ("Attack Range", 3f), ("Damage Type", "Fire"), ("Vison", 5f), ("Is Invincible?", true));
+        var human = Human(0, ("Is Vip", true), ("Health", 40f), ("Attack Range", 3f), ("Damage Type", "Fire"), ("Vison", 5f), ("Is Invincible?", true), ("Random Flip Seed", 20000));
         Assert.True(human.Tags.HasAny(Tag.Vip));
         Assert.Equal(40, human.Health.Hp);
         Assert.Equal(3, human.Attacker.AttackRange);
@@ -385,6 +398,34 @@ public class HumanJobs : World
 
         Assert.Same(human, Human(3));
         Assert.Contains(human, humans);
+    }
+
+    [Fact]
+    public void RespawnedCharactersActLikeNewOnes()
+    {
+        var tank = Tank(-3);
+        var human = Human(0, ("RelayAlertOverTime", true));
+        var bystander = Human(3);
+        human.Mutate(new RunnerMutation());
+        human.Weapon.Ammo = 2;
+        human.Weapon.StartReload();
+        human.Mover.LookToward(tank.transform.position);
+        human.OnVision(tank.gameObject);
+        tank.SetStatic();
+        GamePoolManager.Instance.Despawn(human.transform);
+        GamePoolManager.Instance.Despawn(tank.transform);
+
+        Assert.Same(human, Human(0));
+        Assert.Same(tank, Tank(-3));
+        Run(0.6f);
+        Assert.False(FacesLeft(human));
+        Assert.Equal(6, human.Weapon.Ammo);
+        Assert.Equal(WeaponState.Idle, human.Weapon.State);
+        Assert.Equal(MutationType.None, human.Mutation.EffectType);
+        Assert.Equal(BehaviourState.Idle, human.State);
+        Assert.Equal(BehaviourState.Idle, bystander.State);
+        Assert.True(tank.SensesEnabled);
+        Assert.True(tank.Vision.gameObject.activeSelf);
     }
 
     [Fact]

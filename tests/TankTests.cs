@@ -43,12 +43,28 @@ public class TankJobs : World
         var breaker = tank.transform.Find("DashBreaker");
         Assert.True(breaker.gameObject.activeSelf);
 
-        Run(2.05f);
+        Run(1.75f);
+        tank.CanStepOverWall();
+        Run(0.65f);
         Assert.True(tank.Decelerating);
         Run(0.5f);
         Assert.Equal(MutationType.None, tank.Mutation.EffectType);
         Assert.Equal(MoveSpeed.Walk, tank.Mover.CurrentSpeed);
         Assert.False(breaker.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DashBreakerBreaksTheWallAheadAndHitsEachCharacterOnce()
+    {
+        for (int row = 0; row < 4; row++) Host.Tiles.PaintTile(new TileIndex(row, 3), true, Tile.UserFlag.Destructible);
+        var tank = Tank(0);
+        var weak = Human(1, ("Health", 10f));
+        var tough = Human(1.5f, ("Health", 30f));
+        tank.Mutate(new RunnerMutation());
+        Run(1.5f);
+        Assert.Null(Host.Tiles.GetTileOrNull(new TileIndex(0, 3)));
+        Assert.True(weak.Health.IsDead && weak.RiseOnDeath);
+        Assert.Equal(20, tough.Health.Hp);
     }
 
     [Fact]
@@ -88,10 +104,6 @@ public class TankJobs : World
         Assert.Equal(MutationType.None, tank.Mutation.EffectType);
         Assert.True(tank.transform.Find("JumpExplosion").gameObject.activeSelf);
 
-        var spit = new GameObject("Spit");
-        spit.SetActive(false);
-        tank.SpitMutation = new SpitMutation();
-        tank.SpitMutation.Tank.Projectile = new PrefabAsset { Prefab = spit };
         tank.OnSpit();
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "Spit" && t.position == new Vector3(1, 1.5f));
 
@@ -107,6 +119,7 @@ public class TankJobs : World
     public void SacrificeGivesDnaAnExplodingTankDiesOfAnyHitAndAStaticOneIsFrozen()
     {
         var sacrificed = Tank(0);
+        sacrificed.Mover.Move(MoveSpeed.Walk);
         sacrificed.Mutate(new SacrificeMutation());
         Assert.True(sacrificed.Health.IsDead);
         Assert.Equal(Host.TankMutation.DnaGain, MutationSelector.Instance.Dna);
@@ -117,12 +130,34 @@ public class TankJobs : World
         Assert.True(boomer.Health.IsDead);
 
         var still = Tank(20);
+        still.Mover.Move(MoveSpeed.Walk);
         still.SetStatic();
+        Run(1);
+        Assert.Equal(0, sacrificed.transform.position.x);
+        Assert.Equal(20, still.transform.position.x);
         Assert.True(still.Frozen);
         Assert.Equal("Static", still.AnimationController.Animator.State);
         still.UnsetStatic();
         Assert.False(still.Frozen);
         Assert.True(still.SensesEnabled);
+    }
+
+    [Fact]
+    public void WalkingTankKillsTheClosestHumanItSeesThenWalksOnToTheNext()
+    {
+        var tank = Tank(0);
+        var far = Human(9, ("Attitude", "Coward"));
+        var near = Human(5, ("Attitude", "Coward"));
+        tank.Attacker.Damage = 50;
+        tank.Mover.Move(MoveSpeed.Walk);
+        Run(2.6f, (tank, far), (tank, near));
+        Assert.True(near.IsGrabbed);
+        Assert.Same(near.transform, tank.Attacker.Target);
+        Assert.Equal(MoveSpeed.None, tank.Mover.CurrentSpeed);
+
+        Run(6.5f, (tank, far), (tank, near));
+        Assert.True(near.Health.IsDead);
+        Assert.True(far.Health.IsDead);
     }
 
     [Fact]

@@ -15,9 +15,14 @@ public abstract class World
 
     protected static TankBehaviour Tank(float x) => Host.SpawnTank(x);
 
-    protected static void Run(float seconds)
+    /// <summary>Ticks frames, delivering before each what the viewers see of their targets.</summary>
+    protected static void Run(float seconds, params (CharacterBehaviour viewer, CharacterBehaviour target)[] sights)
     {
-        for (int frame = 0; frame < Math.Round(seconds / 0.05f); frame++) Engine.Tick(0.05f);
+        for (int frame = 0; frame < Math.Round(seconds / 0.05f); frame++)
+        {
+            foreach (var (viewer, target) in sights) Host.DeliverVision(viewer, target);
+            Engine.Tick(0.05f);
+        }
     }
 
     protected static Parameters Hit(DamageType type, Component attacker) =>
