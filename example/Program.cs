@@ -10,22 +10,23 @@ using UnityEngine;
 Host.BuildLevel();
 for (int row = 0; row < 4; row++) Host.Tiles.PaintTile(new TileIndex(row, 9), true, Tile.UserFlag.Destructible);
 var soldier = Host.SpawnHuman(13, new Dictionary<string, object> { ["Attitude"] = "Combative", ["Attack Range"] = 6f, ["Aim Range"] = 10f, ["Damage"] = 25f });
-var civilian = Host.SpawnHuman(16, new Dictionary<string, object> { ["Attitude"] = "Fearfull" });
+var guard = Host.SpawnHuman(17, new Dictionary<string, object> { ["Attack Range"] = 6f });
 var tank = Host.SpawnTank(7);
 soldier.Mover.LookToward(tank.transform.position);
-civilian.Mover.LookToward(tank.transform.position);
+guard.Mover.LookToward(tank.transform.position);
 tank.Mover.Move(MoveSpeed.Walk);
 
 string last = null;
-for (int frame = 0; frame < 600 && !tank.Health.IsDead; frame++)
+for (int frame = 0; frame < 200; frame++)
 {
     Host.DeliverVision(soldier, tank);
+    Host.DeliverVision(guard, tank);
     Host.DeliverVision(tank, soldier);
-    Host.DeliverVision(tank, civilian);
+    Host.DeliverVision(tank, guard);
     if (tank.Mover.State == MoveableState.Moving && Physics2D.RaycastNonAlloc(tank.transform.position + Vector3.up * 0.5f, tank.transform.right, DetectionHelper.CastCheck, 0.6f, 1 << 15) > 0)
         tank.OnStuck();
     Engine.Tick(0.05f);
-    var now = $"soldier {soldier.State} x={soldier.transform.position.x:0} ammo={soldier.Weapon.Ammo} hp={soldier.Health.Hp} | civilian {civilian.State} x={civilian.transform.position.x:0} hp={civilian.Health.Hp}"
+    var now = $"soldier {soldier.State} x={soldier.transform.position.x:0} ammo={soldier.Weapon.Ammo} hp={soldier.Health.Hp} | guard {guard.State} ammo={guard.Weapon.Ammo}"
         + $" | tank {tank.Mover.State} x={tank.transform.position.x:0} hp={tank.Health.Hp} | wall tiles {Enumerable.Range(0, 4).Count(r => Host.Tiles.GetTileOrNull(new TileIndex(r, 9)) != null)}";
     if (now != last) Console.WriteLine($"t={Time.time:0.00}s {now}");
     last = now;
