@@ -72,6 +72,7 @@ public static class Host
         var tank = Prefab<TankBehaviour>("Tank");
         tank.SpitMutation = new SpitMutation();
         tank.SpitMutation.Tank.Projectile = Effect<Transform>("Spit");
+        tank.Attacker.DamageType = DamageType.Tank;
         TankAsset = new PrefabAsset { name = "Tank", Prefab = tank.gameObject };
     }
 

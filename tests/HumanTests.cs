@@ -233,7 +233,7 @@ public class HumanJobs : World
         Assert.Equal(1, EndGameCondition.Instance.KillHumanCondition.Killed);
         Assert.DoesNotContain(human, EndGameCondition.Instance.KillHumanCondition.Humans);
         Assert.True(human.EndGameTarget.Killed);
-        Assert.False(human.RiseOnDeath);
+        Assert.True(human.RiseOnDeath);
     }
 
     [Fact]
