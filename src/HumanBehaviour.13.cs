@@ -108,7 +108,7 @@ public class TankBehaviour : ZombieBehaviour {
 		// that a wall it already overlaps is still hit. If any hit is a destructible tile, the
 		// tank targets itself so that OnTargetAcquired can start the self attack. Otherwise it
 		// backs away.
-		if (IsStuckDestructible(origin + Vector3.up * 0.5f, orientation) || IsStuckDestructible(origin + Vector3.up * 1.5f, orientation) || IsStuckDestructible(origin + Vector3.up * MinLandingVelocity, orientation) || IsStuckDestructible(origin + Vector3.up * 3.5f, orientation)) {
+		if (IsStuckDestructible(origin + Vector3.up * 0.5f, orientation) || IsStuckDestructible(origin + Vector3.up * 1.5f, orientation) || IsStuckDestructible(origin + Vector3.up * 2.5f, orientation) || IsStuckDestructible(origin + Vector3.up * 3.5f, orientation)) {
 			Mover.Stop(false);
 			Attacker.SetTarget(transform);
 		} else {

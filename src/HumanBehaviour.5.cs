@@ -200,7 +200,7 @@ public partial class HumanBehaviour : CharacterBehaviour
                 () => 
                 {
                     // Aim to opposite.
-                    AimDeviation(true, defaultangle, keepAlerted, stayDeviationAngle, setAngleDuration / 2f, !targetMin);
+                    AimDeviation(true, defaultangle, keepAlerted, stayDeviationAngle, setAngleDuration, !targetMin);
                 });
         }
         else

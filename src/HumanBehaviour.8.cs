@@ -68,8 +68,8 @@ public partial class HumanBehaviour : CharacterBehaviour
 
 	private bool CanReactToAlert() => ( !Frozen && !SensesIgnored && State != BehaviourState.Screamed && State != BehaviourState.Attacked &&
 									   State != BehaviourState.Charging &&
-									   !IsGrabbed && Mover.IsGrounded && Mover.State == MoveableState.Stand ||
-									   Mover.State == MoveableState.Moving );
+									   !IsGrabbed && Mover.IsGrounded && ( Mover.State == MoveableState.Stand ||
+									   Mover.State == MoveableState.Moving ) );
 
 	private void RelayAlert( GameObject alert, Vector3 position, float radius )
 	{

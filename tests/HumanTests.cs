@@ -66,6 +66,9 @@ public class HumanJobs : World
         Assert.Equal(BehaviourState.Attacking, neutral.State);
         Assert.Equal(BehaviourState.Fleeing, coward.State);
         Assert.False(FacesLeft(coward));
+
+        charger.OnAlert(tank.gameObject, tank.transform.position, 4);
+        Assert.Equal(0, GameSoundManager.Instance.AlertLevel);
     }
 
     [Fact]
@@ -164,6 +167,8 @@ public class HumanJobs : World
         Run(1.05f);
         Assert.InRange(human.VisionCone.DeviationAngle, 19.9f, 21);
         Assert.Equal(-human.VisionCone.DeviationAngle, human.HumanAnimation.EffectAnimator.transform.localRotation.z);
+        Run(0.5f);
+        Assert.InRange(human.VisionCone.DeviationAngle, 29, 35);
 
         human.StopAiming(true, true);
         Run(0.5f);
