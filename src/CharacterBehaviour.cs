@@ -140,7 +140,7 @@ public abstract class CharacterBehaviour : BaseBehaviour
     public virtual void ApplyMutationEffect(CharacterMutation mutation) { }
     public virtual void CancelMutationEffect() { }
     public virtual void OnSacrificeStart() { }
-    public virtual void OnStartPatroll(bool ignoreSenses) { }
+    public virtual void OnStartPatrol(bool ignoreSenses) { }
     public virtual void StartJump() { }
     public virtual void OnJump() { }
     public virtual void JumpFall() { }

@@ -39,7 +39,7 @@ public partial class HumanBehaviour : CharacterBehaviour {
 
   public override void OnSacrificeStart() { }
 
-  public override void OnStartPatroll(bool ignoreSenses) {
+  public override void OnStartPatrol(bool ignoreSenses) {
     if (ignoreSenses) {
       IgnoreSenses(ignoreSenses);
     }

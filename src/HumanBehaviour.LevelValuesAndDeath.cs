@@ -69,7 +69,7 @@ public partial class HumanBehaviour : CharacterBehaviour
     }
 
     [SerializeInEditor("Vison")]
-    public float vision
+    public float VisionDistance
     {
         get { return VisionCone.Distance; }
         set { VisionCone.Distance = value; }
@@ -364,9 +364,9 @@ public partial class HumanBehaviour : CharacterBehaviour
 
     public override IResetComponent<BaseComponent> Save()
     {
-        var repsponse = new ResetHumanBehaviour();
-        repsponse.Save(this);
-        return repsponse;
+        var saved = new ResetHumanBehaviour();
+        saved.Save(this);
+        return saved;
     }
 
     protected partial class ResetHumanBehaviour : ResetCharacterBehaviour, IResetComponent<HumanBehaviour>

@@ -173,7 +173,7 @@ public partial class HumanBehaviour : CharacterBehaviour
     {
         VisionCone.RayCount = SharedAsset.RayCount;
         VisionCone.Angle = SharedAsset.FieldOfView;
-        VisionCone.Distance = vision;
+        VisionCone.Distance = VisionDistance;
         VisionCone.DeviationAngle = 0f;
         VisionCone.UpdateAngles(true);
     }

@@ -6,7 +6,7 @@ public partial class HumanBehaviour : CharacterBehaviour {
 			// Stop coroutines
 			component.StopAllCoroutines();
 			component.StopMovingAttack();
-			component.VisionCone.ResetDeviatonAngle();
+			component.VisionCone.ResetDeviationAngle();
 			component.VisionCone.ResetDirection();
 			component.previousDeviationAngle = 0;
 			component.StopAimTweens();

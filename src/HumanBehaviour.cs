@@ -105,7 +105,7 @@ public partial class HumanBehaviour : CharacterBehaviour
         this.AttackFrequency = this.AttackFrequency;
         this.HitMulti = this.HitMulti;
         this.MaxTargets = this.MaxTargets;
-        this.vision = this.vision;
+        this.VisionDistance = this.VisionDistance;
         this.AimRange = this.AimRange;
         this.AttackRange = this.AttackRange;
         this.Damage = this.Damage;

@@ -13,7 +13,7 @@ public class Patroller : MonoBehaviour
     public void StartPatrol(bool ignoreSenses)
     {
         State = PatrolState.Acting;
-        Behaviour.OnStartPatroll(ignoreSenses);
+        Behaviour.OnStartPatrol(ignoreSenses);
         Behaviour.Mover.Move(Behaviour.DefaultSpeed);
     }
 

@@ -22,7 +22,7 @@ public class VisionCone : MonoBehaviour
 
     public void ResetDirection() => DirectionAngle = 0;
 
-    public void ResetDeviatonAngle() => DeviationAngle = 0;
+    public void ResetDeviationAngle() => DeviationAngle = 0;
 
     /// <summary>Turns the cone toward the position and returns the angle, kept within the range.</summary>
     public float LookAt(Vector3 position, Range angleRange) => DirectionAngle = GetAngle(position, angleRange, false);
