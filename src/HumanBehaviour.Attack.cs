@@ -29,8 +29,8 @@ public partial class HumanBehaviour : CharacterBehaviour {
   }
 
   public void StopAimTweens() {
-    DG.Tweening.TweenExtensions.Kill(aimToward, false);
-    DG.Tweening.TweenExtensions.Kill(aimDeviation, false);
+    TweenExtensions.Kill(aimToward, false);
+    TweenExtensions.Kill(aimDeviation, false);
   }
 
   public override void ApplyMutationEffect(CharacterMutation mutation) { }

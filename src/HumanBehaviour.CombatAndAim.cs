@@ -52,7 +52,7 @@ public partial class HumanBehaviour : CharacterBehaviour
         SharedAsset.ExplosionAssets[explosionIndex].CreateGameObject(null, transform.position, true);
 
         // Kill runs last, after the explosion has been spawned at the current position.
-        Health.Kill(null, global::DamageType.None, true, null);
+        Health.Kill(null, DamageType.None, true, null);
     }
     
     //============
@@ -83,11 +83,9 @@ public partial class HumanBehaviour : CharacterBehaviour
         Mover.Stop(false);
 
         // Only reset target.
-        bool weaponTargetContain = Weapon.IsTarget(target);
-
         // A target the weapon already has only re-enables targeting. A different target replaces
         // the current one only when the weapon has none or the new one is closer.
-        if (weaponTargetContain)
+        if (Weapon.IsTarget(target))
         {
             Weapon.Attack.Targeting = true;
         }

@@ -21,17 +21,13 @@ public partial class HumanBehaviour : CharacterBehaviour
 				{
 					if (!this.FlipTimer.Started)
 					{
-						int randomFlipSeed = this.RandomFlipSeed;
 						// The seed is bumped on every draw, so each flip delay comes from a fresh
 						// value rather than repeating the same interval.
-						this.RandomFlipSeed = randomFlipSeed + 1;
-						this.FlipTimer.Start(this.FlipTimeRange.GetRandom(randomFlipSeed));
+						this.FlipTimer.Start(this.FlipTimeRange.GetRandom(this.RandomFlipSeed++));
 					}
 					if (this.FlipTimer.IsComplete())
 					{
-						int randomFlipSeed = this.RandomFlipSeed;
-						this.RandomFlipSeed = randomFlipSeed + 1;
-						this.FlipTimer.Start(this.FlipTimeRange.GetRandom(randomFlipSeed));
+						this.FlipTimer.Start(this.FlipTimeRange.GetRandom(this.RandomFlipSeed++));
 						// The timer restarts even when the turn is skipped, so flipping resumes on
 						// schedule once the human is idle and standing again.
 						if (this.State == BehaviourState.Idle && this.Mover.State == MoveableState.Stand)
@@ -100,8 +96,7 @@ public partial class HumanBehaviour : CharacterBehaviour
 				}
 				// Turning back waits until the human is grounded, has no weapon target and is not
 				// climbing, falling, pushed or stepping.
-				bool flag = this.Mover.IsGrounded && !this.Weapon.HasTarget() && this.Mover.State != MoveableState.Climbing && this.Mover.State != MoveableState.Falling && this.Mover.State != MoveableState.Pushed && this.Mover.State != MoveableState.Stepping;
-				if (flag)
+				if (this.Mover.IsGrounded && !this.Weapon.HasTarget() && this.Mover.State != MoveableState.Climbing && this.Mover.State != MoveableState.Falling && this.Mover.State != MoveableState.Pushed && this.Mover.State != MoveableState.Stepping)
 				{
 					this.Mover.Stop(false);
 					this.Mover.InvertOrientation();

@@ -20,7 +20,6 @@ public partial class HumanBehaviour : CharacterBehaviour
     [SerializeField, SerializeInEditor(isAsset: true, isPrefabMember: false)] private bool cornered;
 
     public Timer FleeChangeDirection;
-    #region Original
     public Timer AlertedTimer;
     public Timer AlertRelayTimer;
     public Timer IgnoreHumanAlertTimer;
@@ -44,7 +43,6 @@ public partial class HumanBehaviour : CharacterBehaviour
     [SerializeInEditor(isAsset: true, isPrefabMember: false)] public bool InvincibleOnAttack;
     [SerializeInEditor(isAsset: true, isPrefabMember: false)] public bool IgnoreDamages;
     [SerializeInEditor(isAsset: true, isPrefabMember: false)] public bool FleeBeforeZombieExplode;
-    #endregion
     
     private Transform previousDanger;
     private Tween aimDeviation, aimToward;
@@ -98,7 +96,7 @@ public partial class HumanBehaviour : CharacterBehaviour
         if (this.HealthValue <= 0.001f)
         {
             this.HealthValue = 0.001f;
-            this.Health.Kill(null, global::DamageType.Fall, true, null);
+            this.Health.Kill(null, DamageType.Fall, true, null);
         }
         this.MaximumFallHeight = this.MaximumFallHeight;
         this.MaxVelocity = this.MaxVelocity;

@@ -94,7 +94,7 @@ public class TankBehaviour : ZombieBehaviour {
 	}
 
 	private bool IsStuckDestructible(Vector2 origin, Vector2 direction) {
-		if (Physics2D.RaycastNonAlloc(origin, direction, DetectionHelper.CastCheck, 1.75f, (int)walls) > 0) {
+		if (Physics2D.RaycastNonAlloc(origin, direction, DetectionHelper.CastCheck, 1.75f, walls) > 0) {
 			TileIndex index = GameManager.Instance.GameplayTiles.ClosestTileIndexFromWorld(DetectionHelper.CastCheck[0].collider.transform.position);
 			TileData data = GameManager.Instance.GameplayTiles.GetTileOrNull(index);
 			return data != null && !data.Empty && data.GetUserFlag(Tile.UserFlag.Destructible);
